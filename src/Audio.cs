@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class Audio : MonoBehaviour {
+
+	AudioSource MusicBgAudio;
+	public void SwitchMusicMute(bool active)
+	{
+		MusicBgAudio.enabled = active;
+	}
+	
+	static bool created = false;
+	void OnEnable()
+	{
+		// Copies arriving with later scene loads destroy themselves, so only the first music
+		// player survives.
+		if(created ==true)
+		{
+			Destroy(gameObject);
+		}
+		else
+		{
+			created = true;
+			DontDestroyOnLoad(gameObject);
+
+			// -1 equals SleepTimeout.NeverSleep, which keeps the screen on.
+			Screen.sleepTimeout = -1;
+			MusicBgAudio = GetComponent<AudioSource>();
+			
+		}
+	}
+	#region
+	GameObject[] temp;
+
+	Transform[] Enemies;
+	Transform KeyObject;
+
+	Transform p = null;
+	Transform e = null;
+	#endregion
+}
