@@ -47,7 +47,7 @@ public static class Program
     static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     // One frame's touch on the floor point, seen through the level's camera from above.
-    static void Touch(Vector3 floor)
+    public static void Touch(Vector3 floor)
     {
         float h = Camera.main.orthographicSize * 2, w = h * Screen.width / Screen.height;
         Host.touch = new Vector3((floor.x / w + 0.5f) * Screen.width, (floor.z / h + 0.5f) * Screen.height, 0);

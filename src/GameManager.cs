@@ -204,6 +204,7 @@ public class GameManager : MonoBehaviour
     void SkipAfterWatchingAd()
     {
         LevelManager.OnVideoShowed -= SkipAfterWatchingAd;
+        WatchAdBeforeStart = true;
         a.SetTrigger("skip");
     }
 

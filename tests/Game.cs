@@ -56,6 +56,14 @@ static class Game
         return Find<Player>("Player");
     }
 
+    /// <summary>Whether the save on disk has the level (0-based) opened.</summary>
+    public static bool Saved(int level)
+    {
+        var saved = new LevelsData();
+        saved.LoadData();
+        return saved.data.levelsData[level].opened;
+    }
+
     public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
     public static string Scene => SceneManager.GetActiveScene().name;
 

@@ -4,13 +4,6 @@ using Xunit;
 
 public class MenuTests
 {
-    static bool Saved(int level)
-    {
-        var saved = new LevelsData();
-        saved.LoadData();
-        return saved.data.levelsData[level].opened;
-    }
-
     [Fact]
     public void MenuReadsAndSavesItsSettings()
     {
@@ -90,7 +83,7 @@ public class MenuTests
         Assert.NotNull(GameObject.Find("Popup"));
         Assert.Empty(triggers);
         select.UnlockLevelByAd();
-        Assert.True(Saved(4));
+        Assert.True(Game.Saved(4));
         lm.ShowVideo();
         Assert.Single(triggers);
         Host.Run(0.6f);
@@ -105,7 +98,7 @@ public class MenuTests
         lm.SetSettingsKey("Timer", true);
         Player.ChoosenColor = 3;
         Host.Pause(true);
-        Assert.True(Saved(7));
+        Assert.True(Game.Saved(7));
         Assert.Equal('1', PlayerPrefs.GetString("GameSettings")[3]);
         Assert.Equal(3, PlayerPrefs.GetInt("CC"));
 
@@ -113,7 +106,7 @@ public class MenuTests
         lm.SetSettingsKey("Timer", false);
         Player.ChoosenColor = 0;
         Host.Quit();
-        Assert.True(Saved(8));
+        Assert.True(Game.Saved(8));
         Assert.Equal('0', PlayerPrefs.GetString("GameSettings")[3]);
         Assert.Equal(0, PlayerPrefs.GetInt("CC"));
     }
@@ -127,7 +120,7 @@ public class MenuTests
         Host.Press(KeyCode.Escape);
         Assert.Contains("SuperSDK exit", Game.Printed(() => Host.Step()));
         Assert.True(Host.quit);
-        Assert.True(Saved(9));
+        Assert.True(Game.Saved(9));
     }
 
     [Fact]
