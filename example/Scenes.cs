@@ -87,8 +87,11 @@ public static class Scenes
     public static GameObject Shield()
     {
         var s = Make("LightShield", Vector3.zero);
-        var emission = s.AddComponent<ParticleSystem>().emission;
+        var particles = s.AddComponent<ParticleSystem>();
+        var emission = particles.emission;
         emission.rate = new ParticleSystem.MinMaxCurve(0);
+        var shape = particles.shape;
+        shape.radius = 0.1f;
         s.AddComponent<NavMeshObstacle>().enabled = false;
         Box(s, Vector3.one, true);
         s.AddComponent<LightShield>();

@@ -312,8 +312,8 @@ public class GameManager : MonoBehaviour
             Application.targetFrameRate = 60;
         }
 
-        // Обнулить счетчик lowfps, если включен эффекты
-        if(!Menu.DisableEffects)
+        // Обнулить счетчик lowfps, если эффекты выключены
+        if(Menu.DisableEffects)
         {
             lowfpslevels = 0;
         }
