@@ -77,3 +77,12 @@ static class Game
         return s.ToString();
     }
 }
+
+static class Setting
+{
+    public static T With<T>(this T o, System.Action<T> set)
+    {
+        set(o);
+        return o;
+    }
+}
