@@ -123,7 +123,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => vectors[name] = value;
         public Vector4 GetVector(string name) => vectors[name];
         public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures[name];
     }
 
     public static class Resources
@@ -188,7 +187,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material material = new Material(null);
     }
 
