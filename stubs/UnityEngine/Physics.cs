@@ -111,8 +111,7 @@ namespace UnityEngine
             return hit;
         }
 
-        static Collider[] Colliders() => Host.objects.Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToArray();
+        static Collider[] Colliders() => Host.objects.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToArray();
 
         static bool Overlap(Bounds a, Bounds b) => a.min.x < b.max.x && b.min.x < a.max.x
             && a.min.y < b.max.y && b.min.y < a.max.y && a.min.z < b.max.z && b.min.z < a.max.z;
@@ -126,9 +125,10 @@ namespace UnityEngine
                     if (Overlap(cs[i].bounds, cs[j].bounds)) now.Add((cs[i], cs[j]));
             var old = touching;
             touching = now;
-            foreach (var (a, b) in now.Where(p => !old.Contains(p) && !old.Contains((p.Item2, p.Item1))).ToArray())
+            // Colliders keep their order, so a pair is always in the same order.
+            foreach (var (a, b) in now.Where(p => !old.Contains(p)).ToArray())
                 Contact(a, b, "Enter");
-            foreach (var (a, b) in old.Where(p => !now.Contains(p) && !now.Contains((p.Item2, p.Item1))).ToArray())
+            foreach (var (a, b) in old.Where(p => !now.Contains(p)).ToArray())
                 if (a.Live && b.Live && (a.isTrigger || b.isTrigger)) Contact(a, b, "Exit");
         }
 
