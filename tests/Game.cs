@@ -24,6 +24,8 @@ static class Game
             Host.Load("Logo");
             Host.Step();
             Find<logo>("logo").load();
+            // The second frame runs Menu's Start, which sets Menu's statics from the settings.
+            Host.Step();
             Host.Step();
         }
         return Find<LevelManager>("LevelManager");
@@ -75,14 +77,5 @@ static class Game
         try { action(); }
         finally { Console.SetOut(was); }
         return s.ToString();
-    }
-}
-
-static class Setting
-{
-    public static T With<T>(this T o, System.Action<T> set)
-    {
-        set(o);
-        return o;
     }
 }

@@ -19,6 +19,7 @@ public class LightTests
     [Fact]
     public void FieldOfViewFansOutToObstaclesAndEcoModeSetsItsResolution()
     {
+        Game.Boot();
         Menu.DisableEffects = false;
         var player = Game.Level(1);
         var fov = player.GetComponent<FieldOfView>();
@@ -63,6 +64,7 @@ public class LightTests
     [Fact]
     public void ShadowHoldsItsSquareAndTheCornersItSees()
     {
+        Game.Boot();
         Game.Level(1);
         var shadow = Scenes.Make("Shadow", new Vector3(0, 0.5f, 0));
         var filter = shadow.AddComponent<MeshFilter>();
@@ -108,6 +110,7 @@ public class LightTests
     [Fact]
     public void RetroPixelatesTheCamera()
     {
+        Game.Boot();
         Menu.Retro = true;
         Game.Level(1);
         Menu.Retro = false;
@@ -120,6 +123,7 @@ public class LightTests
     [Fact]
     public void HardcoreTimerDrainsTheLightUntilThePlayerDies()
     {
+        Game.Boot();
         var player = Game.Level(1);
         var fov = player.GetComponent<FieldOfView>();
         var light = player.gameObject.AddComponent<Light>();
@@ -156,6 +160,7 @@ public class LightTests
     [Fact]
     public void ShieldsGuardThePlayerUntilTheLastOneGoes()
     {
+        Game.Boot();
         var player = Game.Level(1);
         var body = player.GetComponent<Collider>();
         LightShield.activeFields = 0;

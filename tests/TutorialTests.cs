@@ -6,7 +6,12 @@ using Xunit;
 
 public class TutorialTests
 {
-    static Image Image(string name, float alpha = 1) => Scenes.Make(name, new Vector3(2, 0.5f, -2)).AddComponent<Image>().With(i => i.color = new Color(1, 1, 1, alpha));
+    static Image Image(string name, float alpha = 1)
+    {
+        var image = Scenes.Make(name, new Vector3(2, 0.5f, -2)).AddComponent<Image>();
+        image.color = new Color(1, 1, 1, alpha);
+        return image;
+    }
 
     [Fact]
     public void SwipingWalksThePlayerAndSwapsThePrompts()
@@ -91,6 +96,7 @@ public class TutorialTests
     [Fact]
     public void FloorHintsFadeWithDistanceAndWhenThePlayerDies()
     {
+        Game.Boot();
         var player = Game.Level(1);
         var hint = Scenes.Make("Hint", new Vector3(0, 0.5f, -2));
         var look = hint.AddComponent<Renderer>();
