@@ -16,7 +16,7 @@ public class LocalMovement : MonoBehaviour
         StartPosition = transform.localPosition;
         // Keeps the target at the platform's own height, so only x and z come from the inspector
         // value.
-        ToPosition = new Vector3(ToPosition.x, transform.position.y, ToPosition.z);
+        ToPosition = new Vector3(ToPosition.x, transform.localPosition.y, ToPosition.z);
     }
 
 

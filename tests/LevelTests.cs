@@ -241,7 +241,7 @@ public class LevelTests
     {
         Game.Fresh();
         Game.Level(1);
-        var local = Make("Local", new Vector3(0, 0.5f, 0)).AddComponent<LocalMovement>();
+        var local = Scenes.Make("Local", new Vector3(0, 0.5f, 0), parent: Make("Raised", Vector3.up)).AddComponent<LocalMovement>();
         local.ToPosition = new Vector3(2, 0, 0);
         local.speed = 2;
         var pile = Make("Pile", new Vector3(0, 0.5f, 2)).AddComponent<PileMove>();

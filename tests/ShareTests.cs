@@ -49,8 +49,11 @@ public class ShareTests
         Assert.Contains("EXTRA_TEXT=Не могу пройти уровень 1!", printed);
 
         Game.Level(1);
+        Camera.main.backgroundColor = new Color(0, 1, 0);
         Game.Find<Player>("Player").success();
-        Assert.Contains("EXTRA_TEXT=Just comleted level 1!", Game.Printed(Game.Find<GameManager>("GameManager").Share));
+        printed = Game.Printed(Game.Find<GameManager>("GameManager").Share);
+        Assert.Equal((0, 255, 0), Shared(printed));
+        Assert.Contains("EXTRA_TEXT=Just comleted level 1!", printed);
         Game.Load("Infinity");
         Host.Run(2);
         Game.Find<Player>("Player").KillByLaser();

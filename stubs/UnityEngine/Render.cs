@@ -34,11 +34,16 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height, TextureFormat textureFormat = TextureFormat.RGB24, bool mipChain = false) : base(width, height) { }
 
-        /// <summary>Copies the rectangle of the active RenderTexture to x, y.</summary>
+        /// <summary>Copies the rectangle of the active RenderTexture, or else of the screen, to x, y.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             var from = RenderTexture.active;
-            if (from == null) return;
+            // The screen is what the main camera shows.
+            if (from == null)
+            {
+                from = new RenderTexture(Screen.width, Screen.height, 24);
+                Camera.main?.RenderTo(from);
+            }
             for (int y = 0; y < (int)source.height; y++)
                 for (int x = 0; x < (int)source.width; x++)
                 {
@@ -141,9 +146,10 @@ namespace UnityEngine
         public static Camera main => Host.behaviours.OfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera" && c.gameObject.activeInHierarchy);
 
         /// <summary>Fills the target with the background, then passes it through the enabled image effects.</summary>
-        public void Render()
+        public void Render() => RenderTo(targetTexture ?? new RenderTexture(Screen.width, Screen.height, 24));
+
+        internal void RenderTo(RenderTexture target)
         {
-            var target = targetTexture ?? new RenderTexture(Screen.width, Screen.height, 24);
             var frame = new RenderTexture(target.width, target.height, 24);
             Array.Fill(frame.pixels, backgroundColor);
             foreach (var effect in gameObject.components.OfType<MonoBehaviour>().Where(m => m.enabled).ToArray())
