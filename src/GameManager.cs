@@ -126,6 +126,12 @@ public class GameManager : MonoBehaviour
     {
         Player.died -= MakeScreenShoot;
     }
+    // A video not watched to the end leaves its handler on the static event.
+    private void OnDestroy()
+    {
+        LevelManager.OnVideoShowed -= SkipAfterWatchingAd;
+        LevelManager.OnVideoShowed -= TooltipAfterAd;
+    }
 
     // Сделать скриншот
     IEnumerator SS()
@@ -185,7 +191,9 @@ public class GameManager : MonoBehaviour
         {
             if (!lm.gamedata.data.levelsData[i + 1].opened)
             {
-                // The handler unsubscribes itself, so it runs once per video.
+                // The handler unsubscribes itself, so it runs once per video, and is added once
+                // even when an earlier video was not watched to the end.
+                LevelManager.OnVideoShowed -= SkipAfterWatchingAd;
                 LevelManager.OnVideoShowed += SkipAfterWatchingAd;
                 lm.ShowVideo();
             }
@@ -229,6 +237,7 @@ public class GameManager : MonoBehaviour
     public void Success()
     {
         completed = true;
+        StartCoroutine(SS());
         a.SetTrigger("next");
         lm.CompleteLevel(lm.levels[int.Parse(t.name) - 1]);
     }
@@ -263,6 +272,7 @@ public class GameManager : MonoBehaviour
     // Перезапуск с туториалом
     public void RestartWithTooltip()
     {
+        LevelManager.OnVideoShowed -= TooltipAfterAd;
         LevelManager.OnVideoShowed += TooltipAfterAd;
         lm.ShowVideo();
     }
@@ -337,8 +347,8 @@ public class GameManager : MonoBehaviour
 
         if (first)
         {
-            // Read once from rt, and later shares reuse this texture. rt only exists after SS has
-            // run on a death.
+            // Read once from rt, and later shares reuse this texture. rt exists once SS has run on
+            // a death or a success.
             screenTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
             RenderTexture.active = rt ;
             screenTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
@@ -404,7 +414,7 @@ public class GameManager : MonoBehaviour
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), shareString);
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), "My game news");
-            intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+            intentObject.Call<AndroidJavaObject>("setType", "image/png");
             AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
             currentActivity.Call("startActivity", intentObject);

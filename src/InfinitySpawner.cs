@@ -55,12 +55,12 @@ public class InfinitySpawner : MonoBehaviour
             GameObject e = Instantiate(Enemy, EPosition[Random.Range(0, EPosition.Length)].position, Enemy.transform.rotation);
             Enemies.Add(e);
             enemycount++;
-            yield return new WaitForSeconds(Random.Range(2,3));
+            yield return new WaitForSeconds(Random.Range(2f,3f));
         }
     }
      IEnumerator LSSpawner()
     {
-        yield return new WaitForSeconds(Random.Range(4, 5));
+        yield return new WaitForSeconds(Random.Range(4f, 5f));
         while (!s)
         {
             Instantiate(LightShieldP, LSPosition[Random.Range(0, LSPosition.Length)].position, LightShieldP.transform.rotation);

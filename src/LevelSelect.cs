@@ -36,9 +36,17 @@ public class LevelSelect : MonoBehaviour {
     }
     LevelManager lm;
     public void UnlockLevelByAd(){
-		// The event is static, so the handler is added only when an unlock is asked for.
+		// The event is static, so the handler is added only when an unlock is asked for, once
+		// even when an earlier video was not watched to the end.
+		LevelManager.OnVideoShowed-=AfterVideoWatch;
 		LevelManager.OnVideoShowed+=AfterVideoWatch;
         lm.ShowVideo();
+    }
+    // A video not watched to the end leaves the handler on the static event, so it goes with this
+    // object.
+    void OnDestroy()
+    {
+		LevelManager.OnVideoShowed-=AfterVideoWatch;
     }
     public void Back()
     {
@@ -50,6 +58,9 @@ public class LevelSelect : MonoBehaviour {
     IEnumerator Fade(string level)
     {
         a.SetTrigger("Fade");
+        // The animator takes the trigger at its next update, so the fade clip is current a frame
+        // later.
+        yield return null;
         AnimatorClipInfo[] inf = a.GetCurrentAnimatorClipInfo(0);
         yield return new WaitForSeconds(inf[0].clip.length);
         SceneManager.LoadScene(level);
@@ -81,6 +92,7 @@ public class LevelSelect : MonoBehaviour {
 		else toShare = "i like #lastlightgame http://studio.example/lastlight";
 
 		byte[] dataToSave = screenTexture.EncodeToPNG();
+		Destroy (screenTexture);
 		// A timestamped name keeps each share from overwriting an earlier file.
 		string destination = System.IO.Path.Combine(Application.persistentDataPath, System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
 		System.IO.File.WriteAllBytes(destination, dataToSave);
@@ -93,7 +105,7 @@ public class LevelSelect : MonoBehaviour {
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), toShare);
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), "Challenge");
-		intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+		intentObject.Call<AndroidJavaObject>("setType", "image/png");
 
 		AndroidJavaClass  unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");

@@ -112,8 +112,9 @@ public class Shadow : MonoBehaviour
 
         viewMesh.Clear();
 
-        // Only vertices are assigned, so unused slots stay at the origin.
+        // Unused vertex slots stay at the origin.
         viewMesh.vertices = verticles;
+        viewMesh.triangles = triangles;
         viewMesh.RecalculateNormals();
     }
     private void FixedUpdate()

@@ -71,6 +71,7 @@ public class LightTests
         shadow.AddComponent<Shadow>();
         Host.Step();
         var v = filter.mesh.vertices;
+        Assert.Equal(new[] { 0, 2, 1, 1, 2, 3 }, filter.mesh.triangles);
         Assert.Equal(new Vector3(0, 0.5f, 0), v[0]);
         Assert.Equal(new Vector3(7, 0.5f, 7), v[4]);
         Assert.Equal(new Vector3(0, 0.5f, -7), v[7]);
@@ -195,6 +196,7 @@ public class LightTests
     public void InfinitySpawnsNearTheLightAndTimesTheRun()
     {
         Game.Boot();
+        Random.InitState(1);
         Game.Load("Infinity");
         float start = Time.time - Time.deltaTime;
         var player = Game.Find<Player>("Player");
@@ -205,13 +207,13 @@ public class LightTests
         Assert.NotNull(GameObject.Find("LightShield(Clone)"));
         player.transform.position = new Vector3(0, 0.5f, 0);
         Host.Step();
-        Assert.Equal(3, GameObject.FindGameObjectsWithTag("Enemy").Length);
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Enemy").Length);
         player.transform.position = far;
         // The frame rate that GameManager measured last stays once it is under 27: here 21.
         Host.Run(0.35f);
-        Host.Run(20, 1 / 20f);
+        Host.Run(29, 1 / 20f);
         player.transform.position = new Vector3(0, 0.5f, 0);
-        Host.Step();
+        Host.Step(1 / 20f);
         Assert.Equal(11, GameObject.FindGameObjectsWithTag("Enemy").Length);
         player.KillByLaser();
         Assert.Equal(Mathf.Round((Time.time - start) * 10) / 10, float.Parse(Game.Find<Text>("LevelName").text), 1);

@@ -20,7 +20,7 @@ public class ShareTests
     // The first pixel of the PNG that the printed intent shares.
     static (byte, byte, byte) Shared(string printed)
     {
-        Assert.Contains("startActivity ACTION_SEND image/jpeg EXTRA_STREAM=file://", printed);
+        Assert.Contains("startActivity ACTION_SEND image/png EXTRA_STREAM=file://", printed);
         var png = File.ReadAllBytes(Regex.Match(printed, "file://(\\S+)").Groups[1].Value);
         Assert.StartsWith(Application.persistentDataPath, Regex.Match(printed, "file://(\\S+)").Groups[1].Value);
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[..4]);
@@ -51,6 +51,7 @@ public class ShareTests
         Game.Level(1);
         Camera.main.backgroundColor = new Color(0, 1, 0);
         Game.Find<Player>("Player").success();
+        Host.Run(0.2f);
         printed = Game.Printed(Game.Find<GameManager>("GameManager").Share);
         Assert.Equal((0, 255, 0), Shared(printed));
         Assert.Contains("EXTRA_TEXT=Just comleted level 1!", printed);

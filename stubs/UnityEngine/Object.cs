@@ -173,6 +173,7 @@ namespace UnityEngine
             Host.objects.Remove(g);
             foreach (var c in g.components)
             {
+                if (c is Behaviour b && b.awoken) Host.Send(c, "OnDestroy");
                 c.destroyed = true;
                 Host.behaviours.Remove(c as Behaviour);
             }

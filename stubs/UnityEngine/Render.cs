@@ -34,16 +34,12 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height, TextureFormat textureFormat = TextureFormat.RGB24, bool mipChain = false) : base(width, height) { }
 
-        /// <summary>Copies the rectangle of the active RenderTexture, or else of the screen, to x, y.</summary>
+        /// <summary>Copies the rectangle of the active RenderTexture to x, y. With none active, the screen
+        /// can't be read outside the frame's drawing, where the scripts call it: nothing is copied.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             var from = RenderTexture.active;
-            // The screen is what the main camera shows.
-            if (from == null)
-            {
-                from = new RenderTexture(Screen.width, Screen.height, 24);
-                Camera.main?.RenderTo(from);
-            }
+            if (from == null) return;
             for (int y = 0; y < (int)source.height; y++)
                 for (int x = 0; x < (int)source.width; x++)
                 {
@@ -146,10 +142,9 @@ namespace UnityEngine
         public static Camera main => Host.behaviours.OfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera" && c.gameObject.activeInHierarchy);
 
         /// <summary>Fills the target with the background, then passes it through the enabled image effects.</summary>
-        public void Render() => RenderTo(targetTexture ?? new RenderTexture(Screen.width, Screen.height, 24));
-
-        internal void RenderTo(RenderTexture target)
+        public void Render()
         {
+            var target = targetTexture ?? new RenderTexture(Screen.width, Screen.height, 24);
             var frame = new RenderTexture(target.width, target.height, 24);
             Array.Fill(frame.pixels, backgroundColor);
             foreach (var effect in gameObject.components.OfType<MonoBehaviour>().Where(m => m.enabled).ToArray())
