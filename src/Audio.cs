@@ -22,8 +22,7 @@ public class Audio : MonoBehaviour {
 			created = true;
 			DontDestroyOnLoad(gameObject);
 
-			// -1 equals SleepTimeout.NeverSleep, which keeps the screen on.
-			Screen.sleepTimeout = -1;
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 			MusicBgAudio = GetComponent<AudioSource>();
 			
 		}
