@@ -69,13 +69,12 @@ public class Enemy : MonoBehaviour
 
             // Создать партикл, заложить его на врага и позже уничтожить врага
             var enemyPatricles = GetComponentInChildren<ParticleSystem>();  
-            var emission = GetComponentInChildren<ParticleSystem>().emission;
             Instantiate(particles, transform.position, particles.transform.rotation);
             // Detached before the enemy is deactivated so the particles already emitted stay in
             // the scene. Emission is switched off so no new ones appear.
             enemyPatricles.transform.parent = null;
 
-            emission = enemyPatricles.emission;
+            var emission = enemyPatricles.emission;
             emission.enabled = false;
             // Deactivation also runs OnDisable, which removes the Player.died subscription.
             gameObject.SetActive(false);

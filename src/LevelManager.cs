@@ -159,11 +159,11 @@ public class LevelManager : MonoBehaviour {
     {
 		char[] s = array.ToCharArray();
 		s[id] = key ? '1' : '0';
-		return array = new string(s);
+		return new string(s);
     }
 	private bool GetBoolKey(string array, int id)
     {
-		return array[id]=='1'?true:false;
+		return array[id]=='1';
 	}
 	public void SetSettingsKey(string KeyName,bool value)
 	{

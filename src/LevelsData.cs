@@ -36,7 +36,7 @@ public class LevelsData : ScriptableObject
             
             for (int i = 0; i < data.levelsData.Length; i++)
             {
-                data.levelsData[i] = new Data.levelData(i, false ,i == 0? true : false);
+                data.levelsData[i] = new Data.levelData(i, false ,i == 0);
             }
             
             SaveData();
