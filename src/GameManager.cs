@@ -37,13 +37,12 @@ public class GameManager : MonoBehaviour
     public static int fails;
 
     // Включить или отключить эффекты и обмануть Fps
-    void SwitchEffects(bool active)
+    void SwitchEffects(bool disable)
     {
-        // active true means effects off: bloom and HDR are disabled and the player's eco mode is
-        // on.
-        Cam.GetComponent<BloomOptimized>().enabled = !active;
-        Cam.allowHDR = !active;
-        GameObject.FindGameObjectWithTag("Player").GetComponent<Player>().EcoMode(active);
+        // Disabling turns bloom and HDR off and the player's eco mode on.
+        Cam.GetComponent<BloomOptimized>().enabled = !disable;
+        Cam.allowHDR = !disable;
+        GameObject.FindGameObjectWithTag("Player").GetComponent<Player>().EcoMode(disable);
     }
 
     IEnumerator Check()
@@ -284,9 +283,9 @@ public class GameManager : MonoBehaviour
     }
 
     // Включить или выключить пикселизацию
-    public void SwitchRetro(bool t)
+    public void SwitchRetro(bool active)
     {
-        Cam.GetComponent<Pixelate>().enabled = t;
+        Cam.GetComponent<Pixelate>().enabled = active;
     }
 
     // Дефолтные переменные
