@@ -5,11 +5,9 @@ using Xunit;
 
 public class LevelTests
 {
-    static GameObject Make(string name, Vector3 position, string tag = "Untagged") => Scenes.Make(name, position, tag);
-
     static Laser Emitter(Vector3 position, float pitch, float yaw)
     {
-        var g = Make("Laser", position);
+        var g = Scenes.Make("Laser", position);
         g.transform.rotation = Quaternion.Euler(pitch, yaw, 0);
         g.AddComponent<LineRenderer>();
         return g.AddComponent<Laser>();
@@ -143,7 +141,7 @@ public class LevelTests
         Assert.Equal(0.25f, chaser.speed);
 
         var particles = creeper.GetComponentInChildren<ParticleSystem>();
-        Scenes.Box(Make("Spike", creeper.transform.position, "Spike"), Vector3.one);
+        Scenes.Box(Scenes.Make("Spike", creeper.transform.position, "Spike"), Vector3.one);
         Host.Step();
         Assert.False(creeper.gameObject.activeSelf);
         Assert.True(particles.gameObject.activeInHierarchy && !particles.emission.enabled);
@@ -158,13 +156,13 @@ public class LevelTests
         int deaths = 0;
         Player.PlayerDied count = () => deaths++;
         Player.died += count;
-        var mirror = Make("Mirror", new Vector3(3, 0.5f, -3), "Box");
+        var mirror = Scenes.Make("Mirror", new Vector3(3, 0.5f, -3), "Box");
         mirror.transform.rotation = Quaternion.Euler(0, 45, 0);
         Scenes.Box(mirror, Vector3.one);
         var turned = Emitter(new Vector3(-3, 0.5f, -3.2f), 0, 90);
         var down = Emitter(new Vector3(-3, 3, 3), 45, 90);
         var back = Emitter(new Vector3(-3, 0.5f, 5), 0, 90);
-        Scenes.Box(Make("Wall", new Vector3(3, 0.5f, 5)), Vector3.one);
+        Scenes.Box(Scenes.Make("Wall", new Vector3(3, 0.5f, 5)), Vector3.one);
         var killer = Emitter(new Vector3(-3, 0.5f, 1), 0, 90);
         var enemy = Scenes.Enemy();
         enemy.transform.position = new Vector3(0, 0.5f, 1);
@@ -206,18 +204,18 @@ public class LevelTests
     {
         Game.Fresh();
         Game.Level(1);
-        var platform = Make("Platform", new Vector3(-3, 0.5f, 3));
+        var platform = Scenes.Make("Platform", new Vector3(-3, 0.5f, 3));
         var pile = platform.AddComponent<PileMove>();
         pile.ToPosition = platform.transform.position;
-        var turner = Make("Turner", new Vector3(-3, 0.5f, -3));
+        var turner = Scenes.Make("Turner", new Vector3(-3, 0.5f, -3));
         var laser = Emitter(new Vector3(-4, 0.5f, 0), 0, 0);
-        var button = Make("Button", new Vector3(2, 0.5f, 3));
+        var button = Scenes.Make("Button", new Vector3(2, 0.5f, 3));
         Scenes.Box(button, Vector3.one, true);
         var floor = button.AddComponent<FloorButton>();
         floor.objects[0] = new FloorButton.MovebleObject { obj = platform.transform, axisX = true, distantion = 2, speed = 4, waiting = 0.5f };
         floor.rot = new[] { new FloorButton.RotatableObkects { obj = turner.transform, angle = 90, speed = 180 } };
         floor.lasers = new[] { laser };
-        var box = Make("Box", new Vector3(2, 0.5f, 3), "Box");
+        var box = Scenes.Make("Box", new Vector3(2, 0.5f, 3), "Box");
         Scenes.Box(box, Vector3.one * 0.5f);
         var enemy = Scenes.Enemy();
         enemy.transform.position = new Vector3(2, 0.5f, 3);
@@ -241,13 +239,13 @@ public class LevelTests
     {
         Game.Fresh();
         Game.Level(1);
-        var local = Scenes.Make("Local", new Vector3(0, 0.5f, 0), parent: Make("Raised", Vector3.up)).AddComponent<LocalMovement>();
+        var local = Scenes.Make("Local", new Vector3(0, 0.5f, 0), parent: Scenes.Make("Raised", Vector3.up)).AddComponent<LocalMovement>();
         local.ToPosition = new Vector3(2, 0, 0);
         local.speed = 2;
-        var pile = Make("Pile", new Vector3(0, 0.5f, 2)).AddComponent<PileMove>();
+        var pile = Scenes.Make("Pile", new Vector3(0, 0.5f, 2)).AddComponent<PileMove>();
         pile.ToPosition = new Vector3(0, 0, 4);
         pile.speed = 2;
-        var spin = Make("Spin", Vector3.zero).AddComponent<Rotate>();
+        var spin = Scenes.Make("Spin", Vector3.zero).AddComponent<Rotate>();
         spin.speed = 90;
         Host.Run(0.5f);
         Assert.Equal(45, spin.transform.eulerAngles.y, 1);
