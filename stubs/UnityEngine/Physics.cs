@@ -135,14 +135,15 @@ namespace UnityEngine
         static void Contact(Collider a, Collider b, string phase)
         {
             bool trigger = a.isTrigger || b.isTrigger;
-            Tell(a, b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)b : new Collision { collider = b });
-            Tell(b, a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)a : new Collision { collider = a });
+            Tell(a, b, trigger, phase);
+            Tell(b, a, trigger, phase);
         }
 
-        static void Tell(Collider to, Collider other, string message, object arg)
+        static void Tell(Collider to, Collider other, bool trigger, string phase)
         {
             if (!to.Live) return;
-            foreach (var c in to.gameObject.components.ToArray()) Host.Send(c, message, arg);
+            object arg = trigger ? other : new Collision { collider = other };
+            foreach (var c in to.gameObject.components.ToArray()) Host.Send(c, (trigger ? "OnTrigger" : "OnCollision") + phase, arg);
         }
     }
 }
